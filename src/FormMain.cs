@@ -22,12 +22,13 @@ namespace HamComMixer
         public FormMain()
         {
             InitializeComponent();
-            comboBoxRig.Items.AddRange(SerialPort.GetPortNames());
+            string[] sPorts = SerialPort.GetPortNames();
+            comboBoxRig.Items.AddRange(sPorts);
             for (int i = 0; i < appCode.Length; i++)
             {
                 Controls.Add(new Label { Name = "labelApp" + (i + 1), Text = "App" + (i + 1), AutoSize = true, Location = new Point(12, 96 + i * 27) });
                 ComboBox comboBoxApp = new ComboBox { Name = "comboBoxApp" + (i + 1), Location = new Point(60, 93 + i * 27) };
-                comboBoxApp.Items.AddRange(SerialPort.GetPortNames());
+                comboBoxApp.Items.AddRange(sPorts);
                 Controls.Add(comboBoxApp);
             }
             comboBoxType.SelectedIndex = 0;
